@@ -3,7 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using MathNet.Numerics.LinearAlgebra.Double;
-using MathNet.Numerics.LinearAlgebra.Generic;
+using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.Statistics;
 
 namespace TELNETO.EasyStat
@@ -42,7 +42,7 @@ namespace TELNETO.EasyStat
         {
             var values = new DenseVector(valuesData);
             var weights = weightsData == null
-                ? new DenseVector(new DenseVector(values.Count, 1.0))
+                ? DenseVector.Create(values.Count, 1.0)
                 : new DenseVector(weightsData);
 
             // Values are sorted descending and keep their weights. The weights must be as long as
@@ -52,7 +52,7 @@ namespace TELNETO.EasyStat
             values = (DenseVector) ordered.ToList().ConvertAll(x => x.Item1).ToArray();
             weights = (DenseVector) ordered.ToList().ConvertAll(x => x.Item2).ToArray();
 
-            var products = new DenseVector(new DenseVector(values.Count));
+            var products = new DenseVector(values.Count);
 
             values.PointwiseMultiply(weights, products);
 
@@ -64,7 +64,7 @@ namespace TELNETO.EasyStat
             products = (DenseVector) Statistics.Cumulative(products);
             weights = (DenseVector) Statistics.Cumulative(weights);
 
-            var result = new DenseVector(new DenseVector(values.Count - 1));
+            var result = new DenseVector(values.Count - 1);
 
             // Each term is a cross product of consecutive cumulative points. With equal weights
             // and values {3,1}, the products are {0.75,1} and the weights {0.5,1}, so 0.75*1 -
@@ -83,7 +83,7 @@ namespace TELNETO.EasyStat
         {
             var values = new DenseVector(valuesData);
             var weights = weightsData == null
-                ? new DenseVector(new DenseVector(values.Count, 1.0))
+                ? DenseVector.Create(values.Count, 1.0)
                 : new DenseVector(weightsData);
 
             // The mean uses the raw weights, which gives the same result as the normalised ones.
@@ -93,7 +93,7 @@ namespace TELNETO.EasyStat
 
             weights = (DenseVector) weights.Normalize(1.0);
 
-            var estimate = new DenseVector(new DenseVector(values.Count));
+            var estimate = new DenseVector(values.Count);
 
             for (var i = 0; i < estimate.Count; i++)
                 estimate[i] = weights[i]*values[i]/mean*Math.Log(values[i]/mean);
@@ -270,7 +270,7 @@ namespace TELNETO.EasyStat
         {
             var values = new DenseVector(valuesData);
             var weights = weightsData == null
-                ? new DenseVector(new DenseVector(values.Count, 1.0))
+                ? DenseVector.Create(values.Count, 1.0)
                 : new DenseVector(weightsData);
             var regions = new DenseVector(regionsData);
 
@@ -337,13 +337,13 @@ namespace TELNETO.EasyStat
         /// </summary>
         private static DenseMatrix MatrixLQ(DenseMatrix m)
         {
-            var columnsSum = m.ColumnEnumerator().Select(tuple => tuple.Item2.Sum()).ToArray();
+            var columnsSum = m.EnumerateColumnsIndexed().Select(tuple => tuple.Item2.Sum()).ToArray();
 
-            var rowSum = m.RowEnumerator().Select(tuple => tuple.Item2.Sum()).ToArray();
+            var rowSum = m.EnumerateRowsIndexed().Select(tuple => tuple.Item2.Sum()).ToArray();
 
             var allSum = rowSum.Sum();
 
-            var normData = m.IndexedEnumerator().Select(t => (double) t.Item3/columnsSum[t.Item2]/(rowSum[t.Item1]/allSum));
+            var normData = m.EnumerateIndexed().Select(t => (double) t.Item3/columnsSum[t.Item2]/(rowSum[t.Item1]/allSum));
 
             // Transpose matrix prior to transformation to bypass bug in MathNet.Numerics.LinearAlgebra.Generic.Matrix<T>.IndexedEnumerator()
 
@@ -357,7 +357,7 @@ namespace TELNETO.EasyStat
         /// </summary>
         private static BitArray[] Matrix2BitArray(DenseMatrix m, double boundary)
         {
-            return m.ColumnEnumerator().Select(t => new BitArray(t.Item2.Select(x => x <= boundary ? 0 : 1).ToArray())).ToArray();
+            return m.EnumerateColumnsIndexed().Select(t => new BitArray(t.Item2.Select(x => x <= boundary ? 0 : 1).ToArray())).ToArray();
         }
 
         /// <summary>

@@ -87,9 +87,11 @@ namespace TELNETO.EasyStat
 
         public EasyStatForm()
         {
+            // Mono's auto-scaling raises Resize inside InitializeComponent, and its handler walks
+            // functionRows, so the list exists first.
+            this.functionRows = new List<FunctionControlRow>();
             InitializeComponent();
             this.functionRowsCount = 0;
-            this.functionRows = new List<FunctionControlRow>();
             this.removeEventHandler = new LinkLabelLinkClickedEventHandler(this.removeLinkLabel_LinkClicked);
             this.fields = new Dictionary<int, string>();
 

@@ -479,7 +479,7 @@ namespace TELNETO.EasyStat
         /// Keeps a row only if none of the chosen columns skipped it, so the arrays returned stay
         /// the same length and aligned row by row.
         /// </summary>
-        internal double[][] GetColums(int[] columns)
+        internal double[][] GetColums(params int[] columns)
         {
             List<double>[] columnList = new List<double>[columns.Length];
             for (int i = 0; i < columnList.Length; i++)
