@@ -92,7 +92,7 @@ namespace easystat
                 isStatCB.Tag = j;
                 // The handler is attached before Checked is set, so pre-checking a numeric column
                 // also adds its stat type combo box.
-                isStatCB.CheckStateChanged += new EventHandler(IsStatCB_CheckStateChanged);
+                isStatCB.CheckedChanged += new EventHandler(IsStatCB_CheckStateChanged);
                 if ((j + 1) <= Params.columnIsstat.Count) { 
                     if (Params.columnIsstat[j])
                     {
@@ -337,7 +337,9 @@ namespace easystat
                                 // statResult.
                                 Hashtable ht = new Hashtable();
                                 Hashtable ht2 = new Hashtable();
-                                if (StatType.count.Equals(statType)) {
+                                if (Params.columnIsstat[i] == false) {
+                                    // An unmarked column is part of the key and holds no stat.
+                                } else if (StatType.count.Equals(statType)) {
                                     ht.Add(i, 1);
                                 } else if (StatType.avg.Equals(statType)){
                                     // The first average value is stored as field text. Every later
@@ -419,15 +421,15 @@ namespace easystat
                         //write header
                         string header = getStatHeader(statResult,statResult2);
                         sw.Write(header + "\n");
-                        // The header takes its column order from the first group's keys, while
-                        // each data line uses its own group's key order. The columns line up only
-                        // when every group yields the same indices in the same order.
+                        // The header and every data line list the stored columns in index
+                        // order, so they line up when every group yields the same indices. A
+                        // Hashtable's own key order can change when a value is replaced.
                         foreach (DictionaryEntry de in statResult)
                         {
                             string k = de.Key.ToString();
                             Hashtable v = (Hashtable)de.Value;
                             string statResultStr = "";
-                            foreach (object v2 in v.Keys)
+                            foreach (int v2 in v.Keys.Cast<int>().OrderBy(x => x))
                             {
                                 if (v[v2].GetType().IsAssignableFrom(typeof(HashSet<string>)))
                                 {
@@ -500,7 +502,7 @@ namespace easystat
                 break;
             }
             if (statTypes != null) {
-                foreach (int key in statTypes.Keys)
+                foreach (int key in statTypes.Keys.Cast<int>().OrderBy(x => x))
                 {
                     exportFileHeader = exportFileHeader + headers[key] + ",";
                 }
