@@ -345,10 +345,10 @@ namespace TELNETO.EasyStat
 
             var normData = m.EnumerateIndexed().Select(t => (double) t.Item3/columnsSum[t.Item2]/(rowSum[t.Item1]/allSum));
 
-            // Transpose matrix prior to transformation to bypass bug in MathNet.Numerics.LinearAlgebra.Generic.Matrix<T>.IndexedEnumerator()
-
-            var result = new DenseMatrix(m.ColumnCount, m.RowCount, normData.ToArray());
-            return (DenseMatrix) result.Transpose();
+            // EnumerateIndexed walks a dense matrix column by column, the order in which the
+            // constructor takes its data.
+            var result = new DenseMatrix(m.RowCount, m.ColumnCount, normData.ToArray());
+            return result;
         }
 
         /// <summary>
