@@ -875,6 +875,7 @@ namespace TELNETO.EasyStat
                 // Manual mode takes only the first character of each separator box, so an empty
                 // box cannot be used here.
                 this.fileControl = new FileControl(this.FieldSeparatorTextBox.Text[0], this.DecimalSeparatorTextBox.Text[0]);
+                this.fileControl.HeaderRows = this.HeaderRowsCount;
             }
 
             if (this.fileControl == null)

@@ -31,7 +31,7 @@ namespace TELNETO.EasyStat
 
         public int NumbersCount { get; private set; }
 
-        public int HeaderRows { get; private set; }
+        public int HeaderRows { get; set; }
 
         public int MaxColumns { get; private set; }
         public int MaxRows { get; private set; }
