@@ -103,12 +103,13 @@ namespace EasyStat.Tests
         /// </summary>
         public static Form Start(Assembly program)
         {
+            var before = Application.OpenForms.Cast<Form>().ToList();
             Form shown = null;
             using (var timer = new Timer { Interval = 50 })
             {
                 timer.Tick += (s, e) =>
                 {
-                    shown = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible);
+                    shown = Application.OpenForms.Cast<Form>().Except(before).FirstOrDefault(f => f.Visible);
                     shown?.Close();
                 };
                 timer.Start();
@@ -137,6 +138,21 @@ namespace EasyStat.Tests
                     yield return child;
                 }
             }
+        }
+    }
+    /// <summary>
+    /// Equal to within 1e-6.
+    /// </summary>
+    internal class Rounded : IEqualityComparer<double>
+    {
+        public bool Equals(double x, double y)
+        {
+            return Math.Abs(x - y) < 1e-6;
+        }
+
+        public int GetHashCode(double value)
+        {
+            return 0;
         }
     }
 }
