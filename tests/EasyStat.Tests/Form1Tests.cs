@@ -70,8 +70,7 @@ namespace EasyStat.Tests
             string[] header;
             var groups = this.Save(2, out header);
 
-            Assert.Equal(new[] { "city", "kind" }, header.Take(2));
-            Assert.Equal(new[] { "qty", "sales" }, header.Skip(2).OrderBy(x => x));
+            Assert.Equal(new[] { "city", "kind", "sales", "qty" }, header);
             Assert.Equal(new[] { "A,x", "A,y", "B,x" }, groups.Keys.OrderBy(x => x));
             Assert.Equal(new[] { "5", "110" }, Values(groups["A,x"], "sales", "qty"));
             Assert.Equal(new[] { "2", "20" }, Values(groups["A,y"], "sales", "qty"));
