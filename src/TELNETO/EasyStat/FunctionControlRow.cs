@@ -253,8 +253,11 @@ namespace TELNETO.EasyStat
             FieldLabel = this.CreateLinkLabel("RemoveRow", suffix, "Odebrat", ref odebratLabelLeftМargin, top + 5, 49, 13, removeHandler);
 
             // Only the controls created so far (label, function combo, remove link) are added
-            // here. Parameter controls are added to the form by AddParameters.
-            for (int i = 0; i < this.controls.Count; i++)
+            // here. Parameter controls are added to the form by AddParameters. Under Mono, adding
+            // the function combo can already run its change handler, which appends parameter
+            // controls to this.controls, so the count is taken before the loop.
+            int fixedControlsCount = this.controls.Count;
+            for (int i = 0; i < fixedControlsCount; i++)
             {
                 formControls.Add(this.controls[i]);
             }
