@@ -70,6 +70,16 @@ namespace EasyStat.Tests
         }
 
         [Fact]
+        public void ARowAddedBeforeLoadingOffersTheLoadedFields()
+        {
+            this.AddRow(Function.Average);
+            this.Load(Sample);
+            Ui.Find<ComboBox>(this.form, "FieldComboBox_0").SelectedValue = Population;
+
+            Assert.Equal(250.0, Value(this.Calculate(), "Průměr", "Population"));
+        }
+
+        [Fact]
         public void RemovingARowRenumbersTheRowsAfterIt()
         {
             this.Load(Sample);

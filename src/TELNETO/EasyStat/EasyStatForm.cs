@@ -897,9 +897,13 @@ namespace TELNETO.EasyStat
             this.table = this.fileControl.GetDataTable(this.fileName, this.GetViewColums(), this.GetViewRows());
             this.Data.DataSource = this.table;
 
-            // The field list is replaced by the one from the newly read file, and function rows
-            // are refreshed at the end so their field choices match.
-            this.fields = this.fileControl.Fields;
+            // The field list, which the function rows share, is refilled from the newly read file,
+            // and function rows are refreshed at the end so their field choices match.
+            this.fields.Clear();
+            foreach (KeyValuePair<int, string> field in this.fileControl.Fields)
+            {
+                this.fields.Add(field.Key, field.Value);
+            }
 
             int i = 1;
             // Wider row headers leave room for more digits in the 1-based row numbers written
