@@ -122,10 +122,10 @@ namespace easystat
                 combox.Items.Add(StatType.avg);
                 combox.Items.Add(StatType.min);
                 combox.Items.Add(StatType.max);
-                // The index is set before the handler is attached, so this does not write
-                // columnStattype. The stored type stays as it was until the user picks again.
-                combox.SelectedIndex = 0;
+                // The handler is attached before the index is set, so the stored type becomes the
+                // sum that the box shows, also when the column is checked again.
                 combox.SelectedIndexChanged+=new EventHandler(StatType_SelectedIndexChanged);
+                combox.SelectedIndex = 0;
                 columnTable.Controls.Add(combox, 2, columnIndex);
                 Params.columnIsstat[columnIndex] = true;
             } else { 
@@ -255,7 +255,9 @@ namespace easystat
                                         else
                                         {
                                             string hashMin = lineStat[i].ToString();
-                                            if (min.CompareTo(hashMin) < 0) {
+                                            // Numbers are compared by value, so 10 is not below 9;
+                                            // other text is compared as text.
+                                            if (NumUtils.isNumber(min) && NumUtils.isNumber(hashMin) ? double.Parse(min) < double.Parse(hashMin) : min.CompareTo(hashMin) < 0) {
                                                 lineStat[i] = min;
                                             }
                                         }
@@ -270,7 +272,7 @@ namespace easystat
                                         else
                                         {
                                             string hashMax = lineStat[i].ToString();
-                                            if (max.CompareTo(hashMax) > 0)
+                                            if (NumUtils.isNumber(max) && NumUtils.isNumber(hashMax) ? double.Parse(max) > double.Parse(hashMax) : max.CompareTo(hashMax) > 0)
                                             {
                                                 lineStat[i] = max;
                                             }
@@ -409,8 +411,8 @@ namespace easystat
                 if (op2.ShowDialog() == DialogResult.OK)
                 {
                     string exportFileLocation = op2.FileName;
-                    // The extension is added only when "csv" appears nowhere in the path.
-                    if (!exportFileLocation.Contains("csv")) {
+                    // The extension is added unless the name already ends in it.
+                    if (!exportFileLocation.EndsWith(".csv", StringComparison.OrdinalIgnoreCase)) {
                         exportFileLocation = exportFileLocation + ".csv";
                     }
                     Console.WriteLine(exportFileLocation);

@@ -80,7 +80,7 @@ namespace EasyStat.Tests
         [Fact]
         public void SaveFoldsEachFieldByTheTypeChosenInItsBox()
         {
-            this.Open("id,n1,n2,n3,n4,n5\nA,1,3,2,9,3\nA,2,3,4,6,8\nB,5,5,5,5,5\nA,4,1,9,7,4\n");
+            this.Open("id,n1,n2,n3,n4,n5\nA,1,3,2,9,3\nA,2,3,4,6,8\nB,5,5,5,5,5\nA,4,1,9,10,10\n");
             string[] types = { "count", "distinct count", "average", "minimum", "maximum" };
             for (int j = 1; j <= types.Length; j++)
             {
@@ -90,7 +90,7 @@ namespace EasyStat.Tests
             string[] header;
             var groups = this.Save(1, out header);
 
-            Assert.Equal(new[] { "3", "2", "5", "6", "8" }, Values(groups["A"], "n1", "n2", "n3", "n4", "n5"));
+            Assert.Equal(new[] { "3", "2", "5", "6", "10" }, Values(groups["A"], "n1", "n2", "n3", "n4", "n5"));
             Assert.Equal(new[] { "1", "1", "5", "5", "5" }, Values(groups["B"], "n1", "n2", "n3", "n4", "n5"));
         }
 
