@@ -70,6 +70,17 @@ namespace EasyStat.Tests
         }
 
         [Fact]
+        public void TurningDetectionOffBeforeLoadingOffersCommaAndPoint()
+        {
+            Ui.Find<CheckBox>(this.form, "autoCheckBox").Checked = false;
+
+            this.Load("1.5,2\n3,4\n");
+
+            Assert.Equal(new[] { ",", "." }, new[] { "FieldSeparatorTextBox", "DecimalSeparatorTextBox" }.Select(this.TextOf));
+            Assert.Equal(1.5, this.SourceData().Rows[0]["A"]);
+        }
+
+        [Fact]
         public void ARowAddedBeforeLoadingOffersTheLoadedFields()
         {
             this.AddRow(Function.Average);
@@ -149,7 +160,7 @@ namespace EasyStat.Tests
             this.Load(Sample);
             this.SetText("SamplesCountTextBox", "50");
             this.AddRow(Function.Theil, Income, Population, Region);
-            Ui.Find<CheckBox>(this.form, "Resampling").Checked = true;
+            Ui.Find<CheckBox>(this.form, "Resampling_0").Checked = true;
 
             DataTable results = this.Calculate();
 
@@ -245,6 +256,28 @@ namespace EasyStat.Tests
             Assert.Equal(new[] { "Funkce;Population;", caption + ";250;" }, File.ReadAllLines(output, encoding));
         }
 
+        [Fact]
+        public void ACommaSeparatedFileKeepsItsDecimalPointOnACommaCultureMachine()
+        {
+            string output = Path.Combine(this.directory, "results.csv");
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("cs-CZ");
+                this.Load(Sample.Replace(',', '.').Replace(';', ','));
+                this.AddRow(Function.Average, Income);
+                this.Calculate();
+                Ui.WithDialogs(() => Ui.Click(this.form, "exportCSVButton"), Ui.ChooseFile(output));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            Encoding encoding = Encoding.GetEncoding(1252);
+            Assert.Equal(new[] { "Funkce,Income,", encoding.GetString(encoding.GetBytes("Průměr")) + ",21.5," }, File.ReadAllLines(output, encoding));
+        }
+
         /// <summary>
         /// Income holds 10,5, an empty cell, x and 40. Detaily counts them under the wording of
         /// the chosen option.
@@ -263,7 +296,7 @@ namespace EasyStat.Tests
             this.SetText("nonnumericValuesReplacementTextBox", nonNumeric);
             this.SetText("ZeroReplaceTextBox", zero);
             this.AddRow(Function.Average, Income);
-            Ui.Find<CheckBox>(this.form, "DataInfo").Checked = true;
+            Ui.Find<CheckBox>(this.form, "DataInfo_0").Checked = true;
 
             DataTable results = this.Calculate();
 

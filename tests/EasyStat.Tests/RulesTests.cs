@@ -28,6 +28,10 @@ namespace EasyStat.Tests
 
             Assert.Equal(2, control.HeaderRows);
             Assert.Equal(6, control.NumbersCount);
+
+            var negative = new FileControl(';', ',');
+            negative.AnalyseFile(this.Write("a;b\n-1,5;-2,5\n3;4\n"), 100);
+            Assert.Equal(1, negative.HeaderRows);
         }
 
         [Fact]
@@ -40,6 +44,11 @@ namespace EasyStat.Tests
             Assert.Equal(new[] { "Region_2010", "Income", "C_x", "D" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal(new[] { typeof(int), typeof(double), typeof(string), typeof(int) }, table.Columns.Cast<DataColumn>().Select(c => c.DataType));
             Assert.Equal(new object[] { 2, 3.0, "b", DBNull.Value }, table.Rows[1].ItemArray);
+
+            var repeated = new FileControl(';', ',') { HeaderRows = 1 };
+            table = repeated.GetDataTable(this.Write("x;x;y\n1,5;-3,5;1\n-3; 4 ;2\n"), 100, 1000);
+            Assert.Equal(new[] { "x", "x_B", "y" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new object[] { -3.0, 4.0, 2 }, table.Rows[1].ItemArray);
 
             var wide = new FileControl(',', '.');
             wide.GetDataTable(this.Write(string.Join(",", Enumerable.Range(0, 28))), 100, 1000);
@@ -104,6 +113,27 @@ namespace EasyStat.Tests
 
             Assert.Equal(new[] { 3, 2 }, new[] { lq.GetLength(0), lq.GetLength(1) });
             Assert.Equal(new[] { 1, 1, 4 / 3.0, 2 / 3.0, 0, 2 }, lq.Cast<double>(), new Rounded());
+        }
+
+        [Fact]
+        public void ARowSummingToZeroMarksNoRegion()
+        {
+            double[][] fields = { new double[] { 2, 0, 0 }, new double[] { 0, 2, 0 } };
+
+            Assert.Equal(0, Calculations.Jaccard(fields, 1.0, string.Empty)[2, 0]);
+            Assert.Equal(0, Calculations.Dice(fields, 1.0, string.Empty)[2, 0]);
+        }
+
+        [Fact]
+        public void AddRowAppendsARowToASingleColumnResult()
+        {
+            var result = new Result("row", "column", 0, new double[] { 1, 2, 3 });
+
+            result.AddRow(4);
+            result.AddRow(5);
+
+            Assert.Equal(new[] { 1, 5 }, new[] { result.Columns, result.Rows });
+            Assert.Equal(new double[] { 1, 2, 3, 4, 5 }, result.Data.Cast<double>());
         }
 
         [Fact]

@@ -357,7 +357,7 @@ namespace TELNETO.EasyStat
         /// </summary>
         private static BitArray[] Matrix2BitArray(DenseMatrix m, double boundary)
         {
-            return m.EnumerateColumnsIndexed().Select(t => new BitArray(t.Item2.Select(x => x <= boundary ? 0 : 1).ToArray())).ToArray();
+            return m.EnumerateColumnsIndexed().Select(t => new BitArray(t.Item2.Select(x => x > boundary ? 1 : 0).ToArray())).ToArray();
         }
 
         /// <summary>

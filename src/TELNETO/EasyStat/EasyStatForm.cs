@@ -5,6 +5,7 @@ namespace TELNETO.EasyStat
     using System.ComponentModel;
     using System.Data;
     using System.Drawing;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Text;
@@ -768,7 +769,9 @@ namespace TELNETO.EasyStat
         }
 
         /// <summary>
-        /// The manual format boxes are editable only while automatic detection is off.
+        /// The manual format boxes are editable only while automatic detection is off. Turning it
+        /// off with an empty separator box fills in the first detected pair, "," and ".", so a
+        /// separator is always available to ReadInput.
         /// </summary>
         private void autoCheckBox_CheckedChanged(object sender, EventArgs e)
         {
@@ -776,6 +779,14 @@ namespace TELNETO.EasyStat
             this.HeaderTextBox.Enabled = active;
             this.FieldSeparatorTextBox.Enabled = active;
             this.DecimalSeparatorTextBox.Enabled = active;
+            if (active && this.FieldSeparatorTextBox.Text == string.Empty)
+            {
+                this.FieldSeparatorTextBox.Text = ",";
+            }
+            if (active && this.DecimalSeparatorTextBox.Text == string.Empty)
+            {
+                this.DecimalSeparatorTextBox.Text = ".";
+            }
         }
 
         /// <summary>
@@ -852,6 +863,7 @@ namespace TELNETO.EasyStat
                 }
 
                 int numbersCount = 0;
+                this.fileControl = null;
                 foreach (FileControl testFileControl in fileControls)
                 {
                     if (testFileControl.NumbersCount > numbersCount)
@@ -861,8 +873,8 @@ namespace TELNETO.EasyStat
                     }
                 }
 
-                // If no candidate found any number, fileControl keeps its previous value, which is
-                // null on first load, and the method returns below.
+                // If no candidate found any number, fileControl stays null, as on first load, and
+                // the method returns below.
                 if (this.fileControl != null)
                 {
                     this.HeaderTextBox.Text = this.fileControl.HeaderRows.ToString();
@@ -1140,7 +1152,8 @@ namespace TELNETO.EasyStat
             {
                 // The results are written with code page 1252. Headers and numbers are separated
                 // by the field separator shown on the options tab, and each value, including the
-                // last one in a row, is followed by that separator.
+                // last one in a row, is followed by that separator. Numbers take the decimal
+                // separator shown there, whatever the machine's culture.
                 using (StreamWriter sw = new StreamWriter(fileName, false, Encoding.GetEncoding(WIN_1252_CP)))
                 {
                     for (int c = 0; c < this.resultTable.Columns.Count; c++)
@@ -1153,7 +1166,8 @@ namespace TELNETO.EasyStat
                     {
                         for (int c = 0; c < this.resultTable.Columns.Count; c++)
                         {
-                            sw.Write(this.resultTable.Rows[r][c]);
+                            object value = this.resultTable.Rows[r][c];
+                            sw.Write(value is double ? ((double)value).ToString(CultureInfo.InvariantCulture).Replace(".", this.DecimalSeparatorTextBox.Text) : value);
                             sw.Write(this.FieldSeparatorTextBox.Text);
                         }
                         sw.WriteLine();

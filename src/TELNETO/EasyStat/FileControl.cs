@@ -106,10 +106,9 @@ namespace TELNETO.EasyStat
                     {
                         // test if the value is double or string
                         rows[r][i] = rows[r][i].Replace(this.DecimalSeperator, '.');
-                        // AllowDecimalPoint alone rejects signs, exponents and thousands
-                        // separators, so "-1.5" or "1e3" counts as string here and a row of
-                        // negative decimals may be taken for a header.
-                        if (!double.TryParse(rows[r][i], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out doubleValue))
+                        // Float takes signs, exponents and padding but no thousands separators,
+                        // so "-1.5" counts as double and a row of negative decimals is data.
+                        if (!double.TryParse(rows[r][i], NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
                         {
                             rowDataTypes[r][i] = typeof(string);
                         }
@@ -185,12 +184,13 @@ namespace TELNETO.EasyStat
                     {
                         // Types[c] stays int only if every data cell in the column passed
                         // int.TryParse, so this parse and the double one below match the checks in
-                        // GetInputData.
+                        // GetInputData. Float also takes the signs and padding that int.TryParse
+                        // accepts.
                         row[c] = int.Parse(InputData[r][c]);
                     }
                     else if (table.Columns[c].DataType == typeof(double))
                     {
-                        row[c] = double.Parse(InputData[r][c], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
+                        row[c] = double.Parse(InputData[r][c], NumberStyles.Float, CultureInfo.InvariantCulture);
                     }
                     else
                     {
@@ -264,6 +264,16 @@ namespace TELNETO.EasyStat
                 }
             }
 
+            // A name that an earlier column already has gets this column's letter name appended,
+            // so two "Name" columns give "Name" and "Name_B", and the table can hold both.
+            for (int i = 1; i < MaxRowCells; i++)
+            {
+                if (Enumerable.Range(0, i).Any(k => Fields[k] == Fields[i]))
+                {
+                    Fields[i] += "_" + GetColumnName(i, this.columnsIndicesCount);
+                }
+            }
+
             // Each column starts as int and can only move to double, then to string. A double
             // never goes back to int, and a string never goes back to a number.
             Types = new Type[MaxRowCells];
@@ -283,7 +293,7 @@ namespace TELNETO.EasyStat
                     {
                         // test if the value is double or string
                         InputData[r][c] = InputData[r][c].Replace(this.DecimalSeperator, '.');
-                        if (!double.TryParse(InputData[r][c], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out doubleValue))
+                        if (!double.TryParse(InputData[r][c], NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
                         {
                             Types[c] = typeof(string);
                         }
@@ -324,8 +334,9 @@ namespace TELNETO.EasyStat
                     if (r < dataRows && c < dataCols)
                     {
                         // ToString of DBNull is empty, so short rows in the table are handled as
-                        // empty values.
-                        data[c][r] = GetValue(table.Rows[r][c].ToString().Trim(), r, c);                        
+                        // empty values. Numbers are written with a point, as GetValue reads them,
+                        // whatever the machine's culture.
+                        data[c][r] = GetValue(Convert.ToString(table.Rows[r][c], CultureInfo.InvariantCulture).Trim(), r, c);                        
                     }
                     else
                     {

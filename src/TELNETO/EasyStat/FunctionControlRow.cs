@@ -460,7 +460,7 @@ namespace TELNETO.EasyStat
         {
             CheckBox checkbox = new CheckBox
             {
-                Name = name,
+                Name = name + suffix,
                 Text = text,
                 Location = new Point(left, top),
                 Width = width
@@ -510,8 +510,8 @@ namespace TELNETO.EasyStat
         /// <returns>Dialog pro výstupní soubor</returns>
         private SaveFileDialog CreateSaveFileDialog(string name, string suffix)
         {
-            // The dialog is not added to this.controls. It is therefore never disposed by Dispose,
-            // and ChangeIndex and SetTop do not reach it.
+            // The dialog is not added to this.controls, so ChangeIndex and SetTop do not reach it.
+            // AddParameters and Dispose dispose it themselves.
             SaveFileDialog saveFileDialog = new SaveFileDialog
             {
                 FileName = string.Empty,
@@ -1142,6 +1142,7 @@ namespace TELNETO.EasyStat
             {
                 this.controls[i].Dispose();
             }
+            this.SaveOutputFileDialog?.Dispose();
         }
         #endregion
 
@@ -1167,10 +1168,11 @@ namespace TELNETO.EasyStat
             int left = this.left;
 
             // Earlier parameter controls are disposed, which also removes them from the form,
-            // before new ones are created in their place.
+            // and dropped from the row's controls before new ones are created in their place.
             for (int i = 0; i < this.parameterControls.Count; i++)
             {
                 this.parameterControls[i].Dispose();
+                this.controls.Remove(this.parameterControls[i]);
             }
 
             this.parameterControls.Clear();
@@ -1216,8 +1218,8 @@ namespace TELNETO.EasyStat
                 this.parameterControls.Add(this.OutputFileLabel);
                 this.OutputFileTextBox = this.CreateTextBox("OutputFileTextBox", this.Suffix, ref left, top, 100, 21, HorizontalAlignment.Right);
                 this.parameterControls.Add(this.OutputFileTextBox);
-                // A fresh dialog is created on every rebuild, and the previous one is not
-                // disposed.
+                // A fresh dialog is created on every rebuild, and the previous one is disposed.
+                this.SaveOutputFileDialog?.Dispose();
                 this.SaveOutputFileDialog = this.CreateSaveFileDialog("SaveOutputFileDialog", this.Suffix);
                 this.OutputFileButton = this.CreateButton("OutputFileButton", this.Suffix, "...", ref left, top, 10, 21);
                 this.OutputFileButton.Click += OutputFileButton_Click;

@@ -82,10 +82,10 @@ namespace TELNETO.EasyStat
             if (this.Data.GetLength(0) > 1)
                 throw new ArgumentException(string.Format("Cannot add a single cell row to the result with more than one column."));
 
-            // The copy keeps every existing value because the target is one larger along dimension
-            // 0 and equal along dimension 1.
-            this.Data = ResizeArray(this.Data, this.Data.GetLength(0) + 1, this.Data.GetLength(1));
-            this.Data[this.Data.GetLength(0) - 1, this.Data.GetLength(1) - 1] = value;
+            // The copy keeps every existing value because the target is equal along dimension 0
+            // and one larger along dimension 1.
+            this.Data = ResizeArray(this.Data, this.Data.GetLength(0), this.Data.GetLength(1) + 1);
+            this.Data[0, this.Data.GetLength(1) - 1] = value;
 
         }
         public int Field { get; set; }
