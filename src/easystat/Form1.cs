@@ -118,7 +118,7 @@ namespace easystat
                 combox.Tag = columnIndex;
                 combox.Items.Add(StatType.sum);
                 combox.Items.Add(StatType.count);
-                combox.Items.Add(StatType.discount);
+                combox.Items.Add(StatType.distinctCount);
                 combox.Items.Add(StatType.avg);
                 combox.Items.Add(StatType.min);
                 combox.Items.Add(StatType.max);
@@ -303,7 +303,7 @@ namespace easystat
                                             lineStat2[i] = count;
                                         }
                                     }
-                                    else if (StatType.discount.Equals(statType))
+                                    else if (StatType.distinctCount.Equals(statType))
                                     {
                                         string value = datas[i];
 
@@ -349,7 +349,7 @@ namespace easystat
                                     // string or a double works.
                                     ht.Add(i, data);
                                     ht2.Add(i, 1);
-                                } else if (StatType.discount.Equals(statType))
+                                } else if (StatType.distinctCount.Equals(statType))
                                 {
                                     HashSet<string> hs = new HashSet<string>();
                                     hs.Add(data);
@@ -439,8 +439,7 @@ namespace easystat
                                     statResultStr = statResultStr + hs.Count + ",";
                                 }
                                 else {
-                                    int i = (int)v2;
-                                    string statType = Params.columnStattype[i];
+                                    string statType = Params.columnStattype[v2];
                                     if (StatType.avg.Equals(statType))
                                     {
                                         Hashtable v2_count = (Hashtable)statResult2[k];

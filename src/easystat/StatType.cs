@@ -8,7 +8,7 @@ namespace easystat
     {
         public static string sum = "summation";
         public static string count = "count";
-        public static string discount = "distinct count";
+        public static string distinctCount = "distinct count";
         public static string avg = "average";
         public static string min= "minimum";
         public static string max = "maximum";
