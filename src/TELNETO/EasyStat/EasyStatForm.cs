@@ -983,7 +983,7 @@ namespace TELNETO.EasyStat
                 Dictionary<string, int> colPatialFields = new Dictionary<string, int>();
                 Dictionary<string, int> colPatialRowCaption = new Dictionary<string, int>();
                 Dictionary<string, int> colPatialOffsets = new Dictionary<string, int>();
-                Dictionary<string, int> colPatialColCaption = new Dictionary<string, int>();
+                Dictionary<string, int> colPatialRowOffsets = new Dictionary<string, int>();
                 foreach (Result r in resultsList.OrderBy(x => x.Field))
                 {
                     if (!colPatialFields.ContainsKey(r.ColumCaption))
@@ -1014,7 +1014,7 @@ namespace TELNETO.EasyStat
                 patial = 0;
                 foreach (var pair in colPatialRowCaption)
                 {
-                    colPatialColCaption.Add(pair.Key, patial);
+                    colPatialRowOffsets.Add(pair.Key, patial);
                     patial += pair.Value;
                 }
 
@@ -1044,7 +1044,7 @@ namespace TELNETO.EasyStat
                 }
                 // The row caption goes only into the first row of its block. Later rows of a
                 // taller block leave the Funkce cell empty.
-                foreach (var pair in colPatialColCaption)
+                foreach (var pair in colPatialRowOffsets)
                 {
                     t.Rows[pair.Value][0] = pair.Key;
                 }
@@ -1055,7 +1055,7 @@ namespace TELNETO.EasyStat
                     {
                         for (int c = 0; c < r.Columns; c++)
                         {
-                            int row = colPatialColCaption[r.RowCaption] + rr;
+                            int row = colPatialRowOffsets[r.RowCaption] + rr;
                             // The +1 skips the Funkce text column at index 0. For a result in
                             // block B at offset 2 with c=0, the value lands in grid column 3.
                             int col = colPatialOffsets[r.ColumCaption] + c + 1;
