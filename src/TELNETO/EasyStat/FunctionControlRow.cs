@@ -246,11 +246,11 @@ namespace TELNETO.EasyStat
 
             // A local copy is passed by ref so that placing the remove link does not move
             // this.left, which the parameter controls still need.
-            int odebratLabelLeftМargin = leftRemoveLinkLabel;
+            int odebratLabelLeftMargin = leftRemoveLinkLabel;
             // The link is stored in FieldLabel only until AddParameters runs. AddParameters
             // reassigns FieldLabel for functions that show a value field; the link itself stays in
             // this.controls.
-            FieldLabel = this.CreateLinkLabel("RemoveRow", suffix, "Odebrat", ref odebratLabelLeftМargin, top + 5, 49, 13, removeHandler);
+            FieldLabel = this.CreateLinkLabel("RemoveRow", suffix, "Odebrat", ref odebratLabelLeftMargin, top + labelTopMargin, 49, 13, removeHandler);
 
             // Only the controls created so far (label, function combo, remove link) are added
             // here. Parameter controls are added to the form by AddParameters. Under Mono, adding
@@ -662,14 +662,14 @@ namespace TELNETO.EasyStat
             {
                 // Labels, including the LinkLabel, are offset downward. All other controls, text
                 // boxes included, go to the row top.
-                int labelТут = 0;
+                int topOffset = 0;
 
                 if (control is Label)
                 {
-                    labelТут = labelTopMargin;
+                    topOffset = labelTopMargin;
                 }
 
-                control.Top = top + labelТут;
+                control.Top = top + topOffset;
 
                 // Replace acts on every occurrence of the old suffix in the name, not just its
                 // end.
@@ -1007,9 +1007,7 @@ namespace TELNETO.EasyStat
                         string fileText = string.Empty;
                         string outputFilename = this.OutputFileName.Trim();
 
-                        // This call trims OutputFileName again instead of using outputFilename;
-                        // both give the same string.
-                        double[,] dice = Calculations.Dice(control.GetMatrix(), (double)this.Boundary, this.OutputFileName.Trim());
+                        double[,] dice = Calculations.Dice(control.GetMatrix(), (double)this.Boundary, outputFilename);
 
                         if (dice.GetLength(0) == 1 && dice.GetLength(1) == 1 && double.IsNaN(dice[0, 0]) && outputFilename == string.Empty)
                         {
@@ -1017,7 +1015,7 @@ namespace TELNETO.EasyStat
                         }
                         else
                         {
-                            if (this.OutputFileName.Trim() != string.Empty) fileText = " - " + this.OutputFileName.Trim();
+                            if (outputFilename != string.Empty) fileText = " - " + outputFilename;
                             results.Add(new Result("Upravený Diceho koeficient" + fileText, fieldName, this.ValueField, dice, true));
                         }
                     }
@@ -1106,11 +1104,11 @@ namespace TELNETO.EasyStat
 
             // field decides which name labels the result, and column decides whose row counts are
             // reported. The two may differ, as for weight and region info.
-            results.Add(new Result(pocatek + "Číselné hodnoty", control.Fields[field], field, (double)control.ColumsDataInfo[column].NumericalValues));
+            results.Add(new Result(pocatek + "Číselné hodnoty", control.Fields[field], field, control.ColumsDataInfo[column].NumericalValues));
             // The wording follows the file control's setting: empty cells are either skipped or
             // replaced.
-            results.Add(new Result(pocatek + (control.SkipEmpty ? "Vynechané" : "Nahrazené") + " prázdné hodnoty", control.Fields[field], field, (double)control.ColumsDataInfo[column].EmptyValues));
-            results.Add(new Result(pocatek + (control.SkipNonNumeric ? "Vynechané" : "Nahrazené") + " nečíselné hodnoty", control.Fields[field], field, (double)control.ColumsDataInfo[column].NonNumericValues));
+            results.Add(new Result(pocatek + (control.SkipEmpty ? "Vynechané" : "Nahrazené") + " prázdné hodnoty", control.Fields[field], field, control.ColumsDataInfo[column].EmptyValues));
+            results.Add(new Result(pocatek + (control.SkipNonNumeric ? "Vynechané" : "Nahrazené") + " nečíselné hodnoty", control.Fields[field], field, control.ColumsDataInfo[column].NonNumericValues));
         }
 
         /// <summary>
@@ -1320,19 +1318,19 @@ namespace TELNETO.EasyStat
 
             foreach (Control control in this.controls)
             {
-                int labelТут = 0;
+                int topOffset = 0;
 
                 if (control is Label)
                 {
-                    labelТут = labelTopMargin;
+                    topOffset = labelTopMargin;
                 }
                 else if (control is TextBox)
                 {
                     // Text boxes get their small offset here, matching CreateTextBox.
-                    labelТут = textBoxTopMargin;
+                    topOffset = textBoxTopMargin;
                 }
 
-                control.Top = top + labelТут;
+                control.Top = top + topOffset;
             }
         }
 
