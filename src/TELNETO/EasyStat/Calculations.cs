@@ -293,11 +293,9 @@ namespace TELNETO.EasyStat
         /// </summary>
         private static void Shuffle<T>(T[] array)
         {
-            var random = _random;
-
             for (var i = array.Length; i > 1; i--)
             {
-                var j = random.Next(i);
+                var j = _random.Next(i);
 
                 var value = array[j];
                 array[j] = array[i - 1];
@@ -343,7 +341,7 @@ namespace TELNETO.EasyStat
 
             var allSum = rowSum.Sum();
 
-            var normData = m.EnumerateIndexed().Select(t => (double) t.Item3/columnsSum[t.Item2]/(rowSum[t.Item1]/allSum));
+            var normData = m.EnumerateIndexed().Select(t => t.Item3/columnsSum[t.Item2]/(rowSum[t.Item1]/allSum));
 
             // EnumerateIndexed walks a dense matrix column by column, the order in which the
             // constructor takes its data.
@@ -377,9 +375,8 @@ namespace TELNETO.EasyStat
 
             for (var i = 0; i < uints.Length; i++)
             {
-                var c = uints[i];
                 // magic (http://graphics.stanford.edu/~seander/bithacks.html#CountBitsSetParallel)
-                uint unsignedValue = (uint)c;
+                uint unsignedValue = (uint)uints[i];
                 // Parallel popcount: it sums bits in pairs, then nibbles, then bytes. The multiply
                 // adds all four bytes into the top byte.
                 uint tmp = unsignedValue - ((unsignedValue >> 1) & 0x55555555);

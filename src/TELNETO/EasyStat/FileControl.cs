@@ -194,7 +194,7 @@ namespace TELNETO.EasyStat
                     }
                     else
                     {
-                        row[c] = InputData[r][c].ToString();
+                        row[c] = InputData[r][c];
                     }
                 }
                 table.Rows.Add(row);
