@@ -255,9 +255,8 @@ namespace easystat
                                         else
                                         {
                                             string hashMin = lineStat[i].ToString();
-                                            // Numbers are compared by value, so 10 is not below 9;
-                                            // other text is compared as text.
-                                            if (NumUtils.isNumber(min) && NumUtils.isNumber(hashMin) ? double.Parse(min) < double.Parse(hashMin) : min.CompareTo(hashMin) < 0) {
+                                            // Numbers are compared by value, so 10 is not below 9.
+                                            if (NumUtils.compare(min, hashMin) < 0) {
                                                 lineStat[i] = min;
                                             }
                                         }
@@ -272,7 +271,7 @@ namespace easystat
                                         else
                                         {
                                             string hashMax = lineStat[i].ToString();
-                                            if (NumUtils.isNumber(max) && NumUtils.isNumber(hashMax) ? double.Parse(max) > double.Parse(hashMax) : max.CompareTo(hashMax) > 0)
+                                            if (NumUtils.compare(max, hashMax) > 0)
                                             {
                                                 lineStat[i] = max;
                                             }
